@@ -24,10 +24,11 @@ namespace Arduino_LIN_Contol
 
         // Data Logger Property
         #region ***** Data Logger Property *****
+        private string _defLogFileName = "LogData";
         public string DefLogFileName
         {
-            get { return textBoxSaveLogFileName.Text; }
-            set { textBoxSaveLogFileName.Text = value; }
+            get { return _defLogFileName; }
+            set { _defLogFileName = value; textBoxSaveLogFileName.Text = value; }
         }
         #endregion
 

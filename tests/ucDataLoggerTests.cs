@@ -24,8 +24,8 @@ namespace DataLogger.Tests
             _form = new Form1();
             _form.Show();
             _logger = (ucDataLogger)_form.Controls.Find("ucDataLogger1", true).Single();
+            // The File Name box is left as the panel fills it, as a user who types no name leaves it.
             Find("textBoxSaveLogPath").Text = _dir;
-            Find("textBoxSaveLogFileName").Text = "run";
         }
 
         public void Dispose()
@@ -63,7 +63,7 @@ namespace DataLogger.Tests
 
         private string LogFile(int main, int part)
         {
-            return Path.Combine(_dir, string.Format("run_{0:00000}-{1}.csv", main, part));
+            return Path.Combine(_dir, string.Format("LogData_{0:00000}-{1}.csv", main, part));
         }
 
         private static void AssertRow(string line, string values)
