@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using static Arduino_LIN_Contol.ucDataLogger;
 
 namespace Arduino_LIN_Contol
 {
@@ -49,10 +48,7 @@ namespace Arduino_LIN_Contol
 
         private string getCurrTimeStr()
         {
-            DateTime currTime = DateTime.Now;
-            string returnStr = currTime.ToLocalTime().ToString("[yyyy-MM-dd HH:mm:ss.fff]  ");
-
-            return returnStr;
+            return DateTime.Now.ToLocalTime().ToString("[yyyy-MM-dd HH:mm:ss.fff]  ");
         }
 
         private void ucDataLogger_Load(object sender, EventArgs e)
@@ -95,8 +91,7 @@ namespace Arduino_LIN_Contol
             {
                 // Each row starts with the bracketed local timestamp and then the host's
                 // comma-separated values, which line up with the "Time," header.
-                string value = getCurrTimeStr() + "," + result;
-                _sw.WriteLine(value);
+                _sw.WriteLine(getCurrTimeStr() + "," + result);
 
                 // Every 100,000 rows the current file is closed and the next part opens under the
                 // same main number. The part number is MesureCount / 100000 + 1, so row 100000
@@ -257,11 +252,10 @@ namespace Arduino_LIN_Contol
                 }
                 if (result)
                 {
-                    string title = "Time," + LogDataTitleStr;
                     try
                     {
                         _sw = new StreamWriter(_fs);
-                        _sw.WriteLine(title);
+                        _sw.WriteLine("Time," + LogDataTitleStr);
                     }
                     catch
                     {
