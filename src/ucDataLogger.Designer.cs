@@ -8,7 +8,7 @@ namespace Arduino_LIN_Contol
         private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.GroupBox gBoxDataLogger;
         private System.Windows.Forms.TextBox textBoxMesureTime;
-        private System.Windows.Forms.Label label55;
+        private System.Windows.Forms.Label labelMesureTime;
         private System.Windows.Forms.TextBox textBoxMesureCount;
         private System.Windows.Forms.Label labelMesureCount;
         private System.Windows.Forms.Button buttonSaveLogStatus;

@@ -281,7 +281,7 @@ namespace Arduino_LIN_Contol
 
         }
 
-        private void label55_Click(object sender, EventArgs e)
+        private void labelMesureTime_Click(object sender, EventArgs e)
         {
 
         }
@@ -345,7 +345,7 @@ namespace Arduino_LIN_Contol
         {
             this.gBoxDataLogger = new System.Windows.Forms.GroupBox();
             this.textBoxMesureTime = new System.Windows.Forms.TextBox();
-            this.label55 = new System.Windows.Forms.Label();
+            this.labelMesureTime = new System.Windows.Forms.Label();
             this.textBoxMesureCount = new System.Windows.Forms.TextBox();
             this.labelMesureCount = new System.Windows.Forms.Label();
             this.buttonSaveLogStatus = new System.Windows.Forms.Button();
@@ -360,7 +360,7 @@ namespace Arduino_LIN_Contol
             // gBoxDataLogger
             // 
             this.gBoxDataLogger.Controls.Add(this.textBoxMesureTime);
-            this.gBoxDataLogger.Controls.Add(this.label55);
+            this.gBoxDataLogger.Controls.Add(this.labelMesureTime);
             this.gBoxDataLogger.Controls.Add(this.textBoxMesureCount);
             this.gBoxDataLogger.Controls.Add(this.labelMesureCount);
             this.gBoxDataLogger.Controls.Add(this.buttonSaveLogStatus);
@@ -392,16 +392,16 @@ namespace Arduino_LIN_Contol
             this.textBoxMesureTime.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
             this.textBoxMesureTime.TextChanged += new System.EventHandler(this.textBoxMesureTime_TextChanged);
             // 
-            // label55
+            // labelMesureTime
             // 
-            this.label55.AutoSize = true;
-            this.label55.Font = new System.Drawing.Font("Arial Narrow", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.label55.Location = new System.Drawing.Point(354, 130);
-            this.label55.Name = "label55";
-            this.label55.Size = new System.Drawing.Size(121, 16);
-            this.label55.TabIndex = 171;
-            this.label55.Text = "Logging Elapsed Time : ";
-            this.label55.Click += new System.EventHandler(this.label55_Click);
+            this.labelMesureTime.AutoSize = true;
+            this.labelMesureTime.Font = new System.Drawing.Font("Arial Narrow", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.labelMesureTime.Location = new System.Drawing.Point(354, 130);
+            this.labelMesureTime.Name = "labelMesureTime";
+            this.labelMesureTime.Size = new System.Drawing.Size(121, 16);
+            this.labelMesureTime.TabIndex = 171;
+            this.labelMesureTime.Text = "Logging Elapsed Time : ";
+            this.labelMesureTime.Click += new System.EventHandler(this.labelMesureTime_Click);
             // 
             // textBoxMesureCount
             // 
