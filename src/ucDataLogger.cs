@@ -94,8 +94,8 @@ namespace Arduino_LIN_Contol
                 _sw.WriteLine(getCurrTimeStr() + "," + result);
 
                 // Every 100,000 rows the current file is closed and the next part opens under the
-                // same main number. The part number is MesureCount / 100000 + 1, so row 100000
-                // starts part 2 and row 200000 starts part 3.
+                // same main number. The part number is MesureCount / 100000 + 1, so part 2 opens
+                // after row 100000 and part 3 after row 200000.
                 if ((MesureCount % 100000) == 0)
                 {
                     _sw.Close(); _fs.Close();
